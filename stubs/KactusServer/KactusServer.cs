@@ -48,6 +48,11 @@ namespace KactusServer
             return command;
         }
 
+        private static SqliteCommand Statement(object[] statementAndValues)
+        {
+            return Command((string)statementAndValues[0], statementAndValues.Skip(1).ToArray());
+        }
+
         private static string Select(string statement, object[] values, int max, out int count)
         {
             using (var reader = Command(statement, values).ExecuteReader())
@@ -90,7 +95,7 @@ namespace KactusServer
             pDataOUT = new object[0];
             try
             {
-                using (var reader = Command((string)pDataIN[0], pDataIN.Skip(1).ToArray()).ExecuteReader())
+                using (var reader = Statement(pDataIN).ExecuteReader())
                 {
                     int count;
                     string packet = Packet.Write(reader, -1, out count);
@@ -140,7 +145,7 @@ namespace KactusServer
             Check();
             object value = (string)Data[0] == ""
                 ? Command("select count(*) from " + ProviderName).ExecuteScalar()
-                : Command((string)Data[0], Data.Skip(1).ToArray()).ExecuteScalar();
+                : Statement(Data).ExecuteScalar();
             return value is DBNull ? null : value;
         }
 
@@ -225,7 +230,7 @@ namespace KactusServer
             try
             {
                 var html = new System.Text.StringBuilder("<html><body><table>");
-                using (var reader = Command((string)pDataIn[0], pDataIn.Skip(1).ToArray()).ExecuteReader())
+                using (var reader = Statement(pDataIn).ExecuteReader())
                 {
                     html.Append("<tr>");
                     for (int i = 0; i < reader.FieldCount; i++)
