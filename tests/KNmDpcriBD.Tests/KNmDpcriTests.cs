@@ -30,6 +30,12 @@ namespace KNmDpcriBD.Tests
             host.Abort();
         }
 
+        private void Restart()
+        {
+            host.Abort();
+            host = KNmDpcriService.Start(port, "ana", "secreto");
+        }
+
         private void Login()
         {
             object data;
@@ -92,17 +98,14 @@ namespace KNmDpcriBD.Tests
         public void Recovery_ReconnectsAndLogsInAgain()
         {
             Login();
-            host.Abort();
-            host = KNmDpcriService.Start(port, "ana", "secreto");
+            Restart();
             int recsOut;
             object parameters = "";
             object owner = null;
             Assert.Contains("<ROWDATA />", (string)gateway.AS_GetRecords("SALIDAS", -1, out recsOut, 0, "", ref parameters, ref owner));
-            host.Abort();
-            host = KNmDpcriService.Start(port, "ana", "secreto");
+            Restart();
             Assert.Contains("<ROW X=\"1\" />", (string)Sql("select @p1 as X", 1)[1]);
-            host.Abort();
-            host = KNmDpcriService.Start(port, "ana", "secreto");
+            Restart();
             object data;
             Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(() => gateway.Generic(new object[] { "a" }, out data)).Message);
         }
