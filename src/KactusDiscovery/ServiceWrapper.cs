@@ -6,7 +6,7 @@ namespace KactusDiscovery
         public ServiceWrapper(string valueA, string valueB)
         {
             var address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
-            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), address).CreateChannel();
+            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), address).CreateChannel();
         }
 
         public T Channel { get; private set; }

@@ -33,7 +33,7 @@ namespace KactusServer
             Db.Open();
             Command("create table SALIDAS (EMPRESA, USUARIO, PROGRAMA, FECHA); create table PROGRAMAS (CODIGO, RUTA); create table RMT (USUARIO, DATOS, FECHA)").ExecuteNonQuery();
             var host = new ServiceHost(typeof(KNmDpcriService));
-            host.AddServiceEndpoint(typeof(IKNmDpcriWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/IKNmDpcriWCF");
+            host.AddServiceEndpoint(typeof(IKNmDpcriWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + port + "/IKNmDpcriWCF");
             host.Open();
             return host;
         }
