@@ -16,8 +16,8 @@ namespace KNmDpcriBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         
@@ -25,7 +25,7 @@ namespace KNmDpcriBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
            {
@@ -34,12 +34,12 @@ namespace KNmDpcriBD
 
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
-            com = new ServiceWrapper<KNmDpcriBD.ServiceReference.IKNmDpcriWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmDpcriBD.ServiceReference.IKNmDpcriWCF>(host, port).Channel;
         }
 
 
@@ -596,7 +596,7 @@ namespace KNmDpcriBD
     [Guid("68D6B1C8-756F-49EB-B818-05501F420EAB")]
     public interface IGateway
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out  object pDataOUT);
         System.DateTime BuscarFechaServidor();
