@@ -526,25 +526,25 @@ namespace KNmDpcriBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] objData1 = (object[])pDataIN;
+                objData = (object[])pDataIN;
 
-                int intReturn1 = com.EjecutarSQL(objData1, out objData_O, out pStError);
+                intReturn = com.EjecutarSQL(objData, out objData_O, out pStError);
 
                 pDataOUT = objData_O;
 
-                return intReturn1;
+                return intReturn;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
 
-                object[] objData2 = (object[])pDataIN;
+                objData = (object[])pDataIN;
 
-                int intReturn2 = com.EjecutarSQL(objData2, out objData_O, out pStError);
+                intReturn = com.EjecutarSQL(objData, out objData_O, out pStError);
 
                 pDataOUT = objData_O;
 
-                return intReturn2;
+                return intReturn;
             }
             catch (Exception ex)
             {
